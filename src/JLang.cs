@@ -32,7 +32,7 @@ public static class JLang {
 			en = _en;
 		}
 	}
-	public static Locale locale = Locale.En;
+	public static Locale locale = Locale.Eng;
 	public static string Get(Data data) {
 		switch(JLang.locale){
 			case Locale.Kor:

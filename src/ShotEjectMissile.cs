@@ -80,7 +80,7 @@ public class ShotEjectMissile : Shot {
 					if (p_hit) {
 						PoolManager.ins.GetObjectFromPool (p_hit, hit.point, Quaternion.FromToRotation (p_hit.forward, hit.normal));
 					}
-					if (buffS.id != BuffID.None) {
+					if (buffS.id != Buff.ID.None) {
 						d.buff = Buff.MakeBuff (buffS);
 						d.buff.ApplyTo(g.GetComponent<Actor> ());
 					}

@@ -81,7 +81,7 @@ public class ShotGuided : Shot {
 					//deal damage
 					DoHitEffect(hit);
 					d.force = tr.forward * 10;
-					if (buffS.id != BuffID.None) {
+					if (buffS.id != Buff.ID.None) {
 						d.buff = Buff.MakeBuff (buffS);
 						d.buff.ApplyTo(g.GetComponent<Actor> ());
 					}

@@ -29,7 +29,7 @@ public class UiBattleSkill : UiBottomPanel {
                     liIns.OnLvChanged(iterS.ins.isMaxValReached, iterS.lv, iterS.ins.cost, iterS.ins.desc, null);
                     User.ins.UpdateStats();
                 },
-                isInfinity: false
+                _isDeactiveAtNotOpen: false
             );
         }
 
@@ -67,7 +67,7 @@ public class UiBattleSkill : UiBottomPanel {
                         GM.ins.UpdateSkillBtns();
                     });
                 }, 
-                isInfinity: false
+                _isDeactiveAtNotOpen: false
             );
         }
     }

@@ -16,25 +16,25 @@ public class UiSkillLi : MonoBehaviour {
     
     
     
-    public void Init(bool isMaxValReached, bool _isOpen, string requiedTitle, float requiredLv, float lv, string title, string desc, float _cost, Sprite icon, Money.Type _moneyType, System.Action _actOnUpgrade, bool _isDeactiveAtNotOpen = false) {
-        moneyType = _moneyType;
-        cost = _cost;
-        actOnUpgrade = _actOnUpgrade;
+    public void Init(bool isMaxValReached, bool isOpen, string requrieTitle, float reqruieLv, float lv, string title, string desc, float cost, Sprite sprite, Money.Type priceType, System.Action act_onLvUpBtn, bool _isDeactiveAtNotOpen = false) {
+        moneyType = priceType;
+        this.cost = cost;
+        actOnUpgrade = act_onLvUpBtn;
         isDeactiveAtNotOpen = _isDeactiveAtNotOpen;
         
         txt_title.text = title;
-        img_icon.sprite = icon;
-        img_cost.sprite = GameInfo.ins.moneys[_moneyType];
+        img_icon.sprite = sprite;
+        img_cost.sprite = GameInfo.ins.moneys[priceType];
         
         if(isDeactiveAtNotOpen) {
-            gameObject.SetActive(_isOpen);
-            if(rt_lock) rt_lock.gameObject.SetActive(!_isOpen);
+            gameObject.SetActive(isOpen);
+            if(rt_lock) rt_lock.gameObject.SetActive(!isOpen);
         } else {
-            if(_isOpen) {
+            if(isOpen) {
                 if(rt_lock) rt_lock.gameObject.SetActive(false);
             } else {
                 if(rt_lock) {
-                    txt_lock.text = requiedTitle + " " + requiredLv + JLang.Get(" 레벨 필요", " Lv. Required");
+                    txt_lock.text = requrieTitle + " " + reqruieLv + JLang.Get(" 레벨 필요", " Lv. Required");
                     rt_lock.gameObject.SetActive(true);
                 }
             }

@@ -30,7 +30,7 @@ namespace UnityEngine
         public static void NextFrame(Action a) => nextFrame.Add(a);
         internal static void Delay(float t, Action a) => delayed.Add((Time.time + t, a));
 
-        internal static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed && !g.isAsset).ToList();
+        internal static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed && !g.InAsset).ToList();
         public static IEnumerable<GameObject> Roots() => AllObjects().Where(g => g.transform.parent == null);
 
         internal static void Register(GameObject g) => objects.Add(g);
@@ -38,10 +38,15 @@ namespace UnityEngine
         // Clears the whole world: objects, scenes' state, time and the plugins' static state.
         public static void Reset()
         {
-            objects.Clear(); behaviours.Clear(); destroyQueue.Clear(); delayed.Clear(); nextFrame.Clear();
+            // Objects of the old world read as destroyed (fake null); registered prefabs stay.
+            foreach (var g in objects.Where(g => !g.InAsset).ToList())
+            {
+                g.destroyed = true;
+                foreach (var c in g.components) { c.destroyed = true; Physics.Remove(c); }
+            }
+            objects.RemoveAll(g => g.destroyed); behaviours.Clear(); destroyQueue.Clear(); delayed.Clear(); nextFrame.Clear();
             pendingScene = null; building = 0; frameCount = 0; errors.Clear(); quitRequested = false;
             Time.Reset();
-            Resources.Reset();
             Physics.Reset();
             WorldReset?.Invoke();
         }
@@ -71,6 +76,7 @@ namespace UnityEngine
 
         internal static void OnComponentAdded(Component c)
         {
+            if (c is Collider col) Physics.colliders.Add(col);
             if (c is MonoBehaviour mb)
             {
                 behaviours.Add(mb);

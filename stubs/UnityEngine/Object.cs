@@ -83,7 +83,8 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfField;
-        public bool activeInHierarchy => activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy) && !isAsset;
+        public bool activeInHierarchy => activeSelfField && (transform.parent == null ? !isAsset : transform.parent.gameObject.activeInHierarchy);
+        internal bool InAsset => transform.root.gameObject.isAsset;
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)

@@ -126,9 +126,9 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
+        internal static List<Collider> colliders = new List<Collider>();
         static IEnumerable<Collider> All(int mask) =>
-            Engine.AllObjects().Where(g => g.activeInHierarchy && (mask & (1 << g.layer)) != 0)
-                .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live && !c.isTrigger);
+            colliders.Where(c => c.Live && !c.isTrigger && (mask & (1 << c.gameObject.layer)) != 0).ToList();
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
             Cast(ray.origin, ray.direction, 0f, out hit, maxDistance, layerMask);
@@ -169,7 +169,7 @@ namespace UnityEngine
 
         internal static void Remove(Component c)
         {
-            if (c is Collider col) touching.RemoveWhere(p => p.Item1 == col || p.Item2 == col);
+            if (c is Collider col) { touching.RemoveWhere(p => ReferenceEquals(p.Item1, col) || ReferenceEquals(p.Item2, col)); colliders.Remove(col); }
         }
 
         // Sends OnCollisionEnter when a non-kinematic rigidbody's collider starts to overlap another collider.
@@ -195,6 +195,6 @@ namespace UnityEngine
             touching = now;
         }
 
-        internal static void Reset() => touching.Clear();
+        internal static void Reset() { touching.Clear(); colliders.RemoveAll(c => c.destroyed); }
     }
 }

@@ -18,6 +18,7 @@ namespace UnityEngine.Events
         public string method;
         public bool hasArg;
         public int intArg;
+        public string stringArg;
         public Object objArg;
     }
 
@@ -28,6 +29,7 @@ namespace UnityEngine.Events
         // Stand-in for the editor's wiring: calls target.method (with its int or object argument when given).
         public void AddPersistent(Object target, string method) => calls.Add(new PersistentCall { target = target, method = method });
         public void AddPersistent(Object target, string method, int arg) => calls.Add(new PersistentCall { target = target, method = method, hasArg = true, intArg = arg });
+        public void AddPersistent(Object target, string method, string arg) => calls.Add(new PersistentCall { target = target, method = method, hasArg = true, stringArg = arg });
         public void AddPersistent(Object target, string method, Object arg) => calls.Add(new PersistentCall { target = target, method = method, hasArg = true, objArg = arg });
         protected void InvokePersistent(object dynamicArg)
         {
@@ -36,7 +38,7 @@ namespace UnityEngine.Events
                 if (!c.target) continue;
                 var m = Engine.FindMethod(c.target.GetType(), c.method);
                 if (m == null) { Debug.LogError($"Missing method {c.method} on {c.target.name}"); continue; }
-                object arg = c.hasArg ? (c.objArg != null ? c.objArg : (object)c.intArg) : dynamicArg;
+                object arg = c.hasArg ? (c.objArg != null ? c.objArg : c.stringArg != null ? c.stringArg : (object)c.intArg) : dynamicArg;
                 try { m.Invoke(c.target, m.GetParameters().Length == 0 ? null : new[] { arg }); }
                 catch (TargetInvocationException e) { Engine.LogException(e.InnerException); }
             }

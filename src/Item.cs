@@ -432,6 +432,7 @@ public class Item : ICloneable
             {
                 s.l++;
                 ApplyLv();
+                User.ins.UpdateStats();
                 // uiLi is never set here. It has to be assigned before OnBuy runs, or this line
                 // throws inside the callback.
                 uiLi.UpdateUi();

@@ -125,7 +125,7 @@ public class User : SerializedMonoBehaviour
 		{
 			var ss = s.relicAdvSs[i];
 			var statS = s.statSs.Find(x => x.t == ss.ins.statType);
-			statS.multi += ss.ins.statMulti;
+			statS.multi += ss.ins.val;
 		}
 
 		//나머지 공격력관련은 퍼센트 합해져서 루프문 밖에

@@ -380,7 +380,7 @@ public class User : SerializedMonoBehaviour
 		// The quit flow is not interrupted by a save.
 		if (UiQuit.ins && UiQuit.ins.isOnQuit)
 			return;
-		if (!focus)
+		if (focus)
 			return; //일단 다운시
 		Debug.Log("UnityJ : OnApplicationFocus - " + focus);
 		Save();                 //이거만 해줘도 될듯

@@ -511,7 +511,7 @@ public class Boomerang : SerializedMonoBehaviour
         GM.ins.boomerangQ.Remove(s1.ins);
         GM.ins.OnBoomerangChnaged();
 
-        User.ins.SetRecord(Record.Type.BIdxMax, s0.idx);
+        User.ins.SetRecord(Record.Type.BIdxMax, Mathf.Max(s0.idx, User.ins.GetRecordV(Record.Type.BIdxMax)));
         User.ins.SetRecord(Record.Type.BMerge, User.ins.GetRecordV(Record.Type.BMerge) + 1);
 
         return true;

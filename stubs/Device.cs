@@ -83,9 +83,9 @@ public static class Device
         return cam.WorldToScreenPoint(g.transform.position);
     }
 
-    public static void Drag(string from, string to)
+    public static void Drag(string from, string to, int nFrom = 1, int nTo = 1)
     {
-        var a = Find(from); var b = Find(to);
+        var a = Find(from, nFrom); var b = Find(to, nTo);
         if (a == null || b == null) { Console.WriteLine("drag: nothing at " + (a == null ? from : to)); return; }
         var pa = ScreenPoint(a); var pb = ScreenPoint(b);
         touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Began, position = pa } });
@@ -134,7 +134,10 @@ public static class Device
                 var parts = w[1].Split('#');
                 Tap(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 1);
                 break;
-            case "drag": Drag(w[1], w[2]); break;
+            case "drag":
+                var f = w[1].Split('#'); var d = w[2].Split('#');
+                Drag(f[0], d[0], f.Length > 1 ? int.Parse(f[1]) : 1, d.Length > 1 ? int.Parse(d[1]) : 1);
+                break;
             case "swipe":
                 Swipe(new Vector2(float.Parse(w[1], inv), float.Parse(w[2], inv)), new Vector2(float.Parse(w[3], inv), float.Parse(w[4], inv)));
                 break;

@@ -48,6 +48,7 @@ namespace UnityEngine
             pendingScene = null; building = 0; frameCount = 0; errors.Clear(); quitRequested = false;
             Time.Reset();
             Physics.Reset();
+            Screen.SetResolution(1080, 1920, true); // a new world is a new launch: the screen's own size
             WorldReset?.Invoke();
         }
 

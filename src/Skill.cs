@@ -558,6 +558,7 @@ public class Skill : ICloneable
                 base.ApplyLv(_lv);
 
                 s.lv = _lv;
+                coolTime = val;
 
                 isOpen = true;
 

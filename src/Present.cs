@@ -46,8 +46,7 @@ public class Present
 		List<Present> all = new List<Present>();
 		all.Add(new Present("0", "부메랑 에볼루션", "Boomerang evolution", "설치해주셔서 감사합니다.", "Thanks for playing", 30, null));
 		all.Add(new Present("1", "부메랑 방향 바꾸기", "Change boomerng direction", "화면을 드래그해서 부메랑 방향을 바꿀수 있습니다.", "Change boomerng shoot direction by dragging", 30, null));
-		// The English title is empty, so in English this gift shows a blank title.
-		all.Add(new Present("2", "리뷰하기", string.Empty, "리뷰부탁드려요~", "Please review this game", 30, () => { Application.OpenURL(User.ins.url); }));
+		all.Add(new Present("2", "리뷰하기", "Review", "리뷰부탁드려요~", "Please review this game", 30, () => { Application.OpenURL(User.ins.url); }));
 		all.Add(new Present("3", "코스튬과 펫", "Costume ang pet", "보유하고 있으면 능력치가 강화됩니다.", "Costume and pet reinforce boomerng hero", 30, null));
 		all.Add(new Present("4", "출석체크", "Attendance check", "매일매일 무료 선물을 드립니다", "Get a free gift every day", 30, null));
 		all.Add(new Present("5", "무료 루비", "Free ruby", "일정 시간마다 무료루비가 생성됩니다.", "Free ruby every hour", 30, null));

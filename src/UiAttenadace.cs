@@ -94,7 +94,7 @@ public class UiAttenadace : UiPopup {
             else if(isRewardedToday == false && leftT.TotalSeconds <= 0) {
                 isRewardedToday = true;
                 nextRewardT = DateTime.Now.AddDays(1);
-                int currIdx = (int)User.ins.GetRecordV(Record.Type.AttendaceIdx);
+                int currIdx = (int)User.ins.GetRecordV(Record.Type.TotalAttendance) % rewards.Count;
                 float totalAttendance = User.ins.GetRecordV(Record.Type.TotalAttendance) + 1;
 
                 var reward = rewards[currIdx];
@@ -103,6 +103,7 @@ public class UiAttenadace : UiPopup {
                 User.ins.AddMoney(Money.Type.Dia, reward.dia);
 
                 User.ins.SetRecord(Record.Type.TotalAttendance,totalAttendance);
+                User.ins.SetRecord(Record.Type.AttendaceIdx, currIdx);
                 PlayerPrefs.SetString("nextPlayT", nextRewardT.ToString());
                 PlayerPrefs.SetInt("isRewardedToday", 1);
                 Jui.ins.ShowToast(Jui.Type.Notice,currIdx+1 + "일차 선물수령", 3, false, true);

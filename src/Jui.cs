@@ -521,7 +521,7 @@ public class Jui: MonoBehaviour {
         // Too-short input shows an error toast and keeps the popup open.
         btn.onClick.AddListener(() => {
             if (inputField.text.Length < _minChar)
-                Jui.ins.ShowToast(Jui.Type.Error, JLang.Get("Please type over " + _minChar + " characters.", _minChar + "글자 이상 입력해주세요."));
+                Jui.ins.ShowToast(Jui.Type.Error, JLang.Get(_minChar + "글자 이상 입력해주세요.", "Please type over " + _minChar + " characters."));
             else {
                 if (_actOnOk != null)
                     _actOnOk(inputField.text);

@@ -51,7 +51,7 @@ public class ShotElectirc : Shot {
 						// chain, so a chain ends when the count reaches zero.
 						isSubShotGenerated = true;
 						if (d.leftSubShotCnt > 0) {
-							var ts = Detector.GetClosestTargets (d.from.tag, targetTr.position,tr, 20, 256);
+							var ts = Detector.GetClosestTargets (d.from.tag, targetTr.position,targetTr, 20, 256);
 							var targetCnt = Mathf.Min (ts.Count, 2);
 							for (int i = 0; i < targetCnt; i++) {
 								var d2 = (DmgInfo)d.Clone ();

@@ -407,7 +407,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
     private void OnStageSuccess()
     {
         User.ins.s.curStage++;
-        User.ins.SetRecord(Record.Type.MaxStage, User.ins.s.curStage);
+        User.ins.SetRecord(Record.Type.MaxStage, Mathf.Max(User.ins.s.curStage, User.ins.GetRecordV(Record.Type.MaxStage)));
         ChangeStage();
     }
 

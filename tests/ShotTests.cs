@@ -5,8 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The game fires no shots: a test builds a shot's prefab as its caller would and fires it behind
-// the character (-z), away from the stage's creatures. Every test must run clean (Dispose).
+// Shots' prefabs built as their callers would, fired behind the character (-z); every test runs clean.
 public class ShotTests : IDisposable
 {
 	public void Dispose() => Assert.Empty(Engine.errors);
@@ -167,15 +166,11 @@ public class ShotTests : IDisposable
 	public void EjectMissileTurnsToTheClosestEnemyPiercesItAndHitsTheWall()
 	{
 		Start();
-		var p = Prefab<ShotEjectMissile>("missile", m =>
-		{
-			m.penatrateCnt = 1;
-			Scenes.Set(m, "curve_speed", AnimationCurve.Linear(0f, 1f, 1f, 1f));
-		});
+		var p = Prefab<ShotEjectMissile>("missile", m => { m.penatrateCnt = 1; Scenes.Set(m, "curve_speed", AnimationCurve.Linear(0f, 1f, 1f, 1f)); });
 		var e = Enemy(4f, -10f);
 		e.gameObject.layer = 8;
 		var h = Hp(e);
-		var s = Fire(p, V(0f, 1f, 0f), -Vector3.forward, 30f);
+		var s = Fire(p, Vector3.up, -Vector3.forward, 30f);
 		Device.Step(0.5f);          // ejected backwards
 		Assert.True(s.tr.position.z < -2f && s.tr.forward.z < -0.99f);
 		Device.Step(2f);
@@ -218,8 +213,7 @@ public class ShotTests : IDisposable
 	{
 		Start();
 		var floor = new GameObject("floor").AddComponent<BoxCollider>();
-		floor.transform.position = V(0f, -0.5f, -40f);
-		floor.size = V(14f, 1f, 20f);
+		(floor.size, floor.transform.position) = (V(14f, 1f, 20f), V(0f, -0.5f, -40f));
 		Shot Make(string n, int bounces, bool arrow) => Prefab<Shot>(n, t =>
 		{
 			t.gameObject.AddComponent<TrailRenderer>();
@@ -299,11 +293,8 @@ public class ShotTests : IDisposable
 	public void PickupsRideTheScrollAndGoBackToThePoolBehindMinZOrOnContact()
 	{
 		Start();
-		Transform Make<T>(string n) where T : Pickup => Prefab<T>(n, p =>
-		{
-			p.rg = p.gameObject.AddComponent<Rigidbody>();
-			Scenes.Set(p, "minZ", -10f);
-		}).transform;
+		Transform Make<T>(string n) where T : Pickup =>
+			Prefab<T>(n, p => { p.rg = p.gameObject.AddComponent<Rigidbody>(); Scenes.Set(p, "minZ", -10f); }).transform;
 		var coinP = Make<PickupCoin>("coin");
 		var coin = Pool.GetObjectFromPool(coinP, V(0f, 0f, -5f), Q).GetComponent<PickupCoin>();
 		coin.Init(3f);

@@ -111,7 +111,7 @@ namespace UnityEngine
         internal static void OnActiveChanged(GameObject g, bool now)
         {
             if (building > 0 || g.isAsset) return;
-            var list = g.transform.Walk(false).SelectMany(t => t.gameObject.components.OfType<MonoBehaviour>()).ToList();
+            var list = g.transform.children.SelectMany(c => c.Walk(false)).Prepend(g.transform).SelectMany(t => t.gameObject.components.OfType<MonoBehaviour>()).ToList();
             foreach (var mb in list)
             {
                 if (now) { if (mb.gameObject.activeInHierarchy) Wake(mb); }

@@ -298,7 +298,7 @@ public class UiShop : UiBottomPanel
         StartCoroutine(AdManager.ins.IEnum_showUnityAdWhenReady(
             () => {
                 var rewarded = Random.Range(10, 20);
-                User.ins.AddMoney(Money.Type.Ruby, rewarded);
+                User.ins.AddMoney(Money.Type.Emerald, rewarded);
                 nextAdEmeraldTime = System.DateTime.Now.AddMinutes(20);
                 PlayerPrefs.SetString("nextAdEmeraldTime", nextAdEmeraldTime.ToString());
             }, null, null, "rewardedVideo"));

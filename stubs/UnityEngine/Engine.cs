@@ -245,7 +245,6 @@ namespace UnityEngine
                 co.waitFor = cur is YieldInstruction y ? y : null;
                 co.resumeFrame = frameCount + 1;
                 if (cur is WaitForSeconds w) co.resumeTime = Time.time + w.seconds;
-                if (cur is WaitForSecondsRealtime wr) { co.waitFor = new WaitForSeconds(wr.seconds); co.resumeTime = Time.time + wr.seconds; }
                 co.justStarted = true;
                 return;
             }

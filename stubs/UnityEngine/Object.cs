@@ -43,7 +43,6 @@ namespace UnityEngine
             o.destroyPending = true;
             Engine.destroyQueue.Add(o);
         }
-        public static void DestroyImmediate(Object o) => Engine.DestroyNow(o);
         public static void DontDestroyOnLoad(Object o)
         {
             var go = o as GameObject ?? (o as Component)?.gameObject;
@@ -205,13 +204,7 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-    }
     public class WaitForFixedUpdate : YieldInstruction { }
-    public class WaitForEndOfFrame : YieldInstruction { }
 
     public class MonoBehaviour : Behaviour
     {
@@ -253,22 +246,11 @@ namespace UnityEngine
             co.done = true;
             coroutines.Remove(co);
         }
-        public void StopCoroutine(IEnumerator e)
-        {
-            foreach (var c in coroutines.Where(c => c.stack.Contains(e)).ToList()) c.done = true;
-            coroutines.RemoveAll(c => c.done);
-        }
         public void StopAllCoroutines()
         {
             foreach (var c in coroutines) c.done = true;
             coroutines.Clear();
         }
-
-        public void Invoke(string method, float time)
-        {
-            Engine.Delay(time, () => { if (this && isActiveAndEnabled) Engine.FindMethod(GetType(), method)?.Invoke(this, null); });
-        }
-        public void CancelInvoke() { }
 
         public static void print(object o) => Debug.Log(o);
     }

@@ -99,22 +99,17 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : BoxCollider { }
-
     public class Rigidbody : Component
     {
         public bool isKinematic;
         public bool useGravity = true;
         public Vector3 velocity;
         public Vector3 angularVelocity;
-        public float mass = 1f;
         public float maxAngularVelocity = 7f;
-        public float drag, angularDrag;
         public Vector3 lastForce, lastTorque;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion q) => transform.rotation = q;
         public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
         public void AddForce(Vector3 f, ForceMode m) { lastForce = f; }
         public void AddTorque(Vector3 t, ForceMode m = ForceMode.Force) { lastTorque = t; }

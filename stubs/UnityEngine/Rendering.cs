@@ -109,16 +109,12 @@ namespace UnityEngine
         public void CrossFade(string s, float t, int layer, float offset) => state = s;
         public void SetFloat(string n, float v) => floats[n] = v;
         public float GetFloat(string n) => floats.TryGetValue(n, out var v) ? v : 0f;
-        public void SetTrigger(string n) => state = n;
-        public void SetBool(string n, bool v) => floats[n] = v ? 1 : 0;
-        public float speed = 1f;
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float pitch = 1f, volume = 1f;
-        public bool loop, mute;
         public bool isPlaying { get; private set; }
         public AudioClip lastOneShot;
         public void Play() => isPlaying = clip != null;
@@ -129,15 +125,12 @@ namespace UnityEngine
 
     public static class RenderSettings { public static Color fogColor; public static bool fog; }
 
-    public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public int cullingMask = -1;
-        public bool orthographic;
-        public float orthographicSize = 5f;
         public static Camera main
         {
             get

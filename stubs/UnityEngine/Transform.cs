@@ -75,12 +75,6 @@ namespace UnityEngine
             var s = lossyScale;
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public void Translate(Vector3 d) => position += rotation * d;
-        public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
-        public void LookAt(Vector3 p) => rotation = Quaternion.LookRotation(p - position);
-        public void LookAt(Transform t) => LookAt(t.position);
 
         public Transform Find(string path)
         {
@@ -100,8 +94,6 @@ namespace UnityEngine
             l.Remove(this);
             l.Insert(Mathf.Clamp(i, 0, l.Count), this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
 
         internal IEnumerable<Transform> Walk(bool includeInactive)
         {

@@ -50,7 +50,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction a) => listeners.Add(a);
-        public void RemoveListener(UnityAction a) => listeners.Remove(a);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
@@ -118,7 +117,6 @@ namespace UnityEngine
         public static List<Touch> current = new List<Touch>();
         public static int touchCount => current.Count;
         public static Touch[] touches => current.ToArray();
-        public static Touch GetTouch(int i) => current[i];
         public static Vector3 mousePosition;
         public static bool GetMouseButton(int b) => false;
         public static bool GetMouseButtonDown(int b) => false;
@@ -155,8 +153,6 @@ namespace UnityEngine.UI
         public float fillAmount = 1f;
         public Type type;
     }
-
-    public class RawImage : Graphic { public Texture texture; }
 
     public class Selectable : Behaviour
     {

@@ -53,9 +53,11 @@ public class Boomerang : SerializedMonoBehaviour
         // Hardcoded layer mask 513 is bits 0 and 9, so the sphere cast below only sees the Default
         // layer and layer 9.
         lMask = 513;
-        // Copies the after-image material so the texture set in ApplyLv does not change the shared
-        // asset for every boomerang.
-        mat_afterImg = new Material(mat_afterImg);
+        // Copies the after-image material once, so the texture set in ApplyLv does not change the
+        // shared asset for every boomerang.
+        if (!isMatAfterImgCopied)
+            mat_afterImg = new Material(mat_afterImg);
+        isMatAfterImgCopied = true;
         t = 0f;
     }
 
@@ -72,6 +74,7 @@ public class Boomerang : SerializedMonoBehaviour
     [SerializeField] AnimationCurve curve_rotDamp = default;
     [SerializeField] AnimationCurve curve_speed = default;
     [SerializeField] Material mat_afterImg;
+    bool isMatAfterImgCopied;
 
     [SerializeField] AudioClip ac_shot;
     [SerializeField] AudioClip ac_merge;
@@ -89,8 +92,7 @@ public class Boomerang : SerializedMonoBehaviour
         public float powMulti = 1f;
         public string assetName;
         /// <summary>
-        /// Indexed by S.idx, so entry order must match idx; merging past the last entry makes
-        /// Info.all[idx] throw.
+        /// Indexed by S.idx, so entry order must match idx; Merge stops at the last entry.
         /// </summary>
         public static List<Info> all;
         static Info()
@@ -490,10 +492,12 @@ public class Boomerang : SerializedMonoBehaviour
     }
     /// <summary>
     /// Merges s1 into s0: s1's forge object and shot go back to the pool and are removed from the
-    /// lists, and s0 moves up one idx. Nothing is changed when s0's idx is locked.
+    /// lists, and s0 moves up one idx. Nothing is changed when s0's idx is locked or the last one.
     /// </summary>
     public static bool Merge(S s0, S s1)
     {
+        if (s0.idx >= Info.all.Count - 1)
+            return false;
 
         bool isLocked = User.ins.s.bLocks[s0.idx];
         if (isLocked)

@@ -14,8 +14,8 @@ public class Bullet : Shot {
 		d = _d;
 		t_life = 0;
 		oldPos = tr.position;
-		// The ray length is set once from the first frame's step, with at least 0.5, and is not
-		// updated when the frame time changes.
+		// The ray length is set from the first frame's step, with at least 0.5; a longer step later
+		// is cast whole.
 		rayDist = Mathf.Max(0.5f, d.speed * Time.deltaTime);
 		reflectCnt_ = reflectCnt;
 		penatrateCnt_ = penatrateCnt;
@@ -28,9 +28,12 @@ public class Bullet : Shot {
 			float dist = d.speed * delT;
 			Vector3 distVec = tr.forward*dist;
 			// The ray starts at last frame's position, so hits between frames are caught.
-			if(Physics.Raycast(oldPos, distVec, out hit, rayDist, lmask_attackable)){
+			// The enemy hit last is passed through, so it spends no further counts while the ray still
+			// reaches it.
+			if(Physics.Raycast(oldPos, distVec, out hit, Mathf.Max(rayDist, dist), lmask_attackable) && hit.transform.gameObject != lastHitEnemyGo){
 				GameObject hitGo = hit.transform.gameObject;
 				bool shouldReturnToPool = true;
+				float dmgRate = 1f;
 				if(reflectCnt_ > 0){ // 튕길게 남았으면
 					shouldReturnToPool = false;
 					reflectCnt_--;
@@ -40,18 +43,21 @@ public class Bullet : Shot {
 					tr.forward = distVec;
 					// d is shared by reference, so the reduced damage stays in the DmgInfo passed
 					// in.
-					d.dmg *= dmgReduceRateOnReflect;
+					dmgRate *= dmgReduceRateOnReflect;
 				}
 				if(penatrateCnt_ > 0){ // 관통할게 남았으면
 					shouldReturnToPool = false;
 					penatrateCnt_--;
-					d.dmg *= dmgReduceRateOnPenatrate;
+					dmgRate *= dmgReduceRateOnPenatrate;
 				}
 				// On the ground layer the shot is pooled before OnHit is sent, while for an enemy
 				// OnHit is sent first.
 				if(hitGo.layer == 0) { // 아무것도 없는 곳
 					DoHitEffect(hit);
 					if(shouldReturnToPool){ // 자기 자신 풀링
+						for(int i = 0 ; i < trails.Length ; i++){
+							trails[i].Clear();
+						}
 						PoolManager.ins.ReturnObjToPool(d.p, this);
 					}
 					hitGo.SendMessage("OnHit", d, SendMessageOptions.DontRequireReceiver);
@@ -73,6 +79,8 @@ public class Bullet : Shot {
 					}
 					lastHitEnemyGo = hitGo; // 현재 맞춘 타겟이 마지막으로 교체
 				}
+				// What this hit reached took the full damage; the reduced damage counts from the next.
+				d.dmg *= dmgRate;
 			}
 			// The position still moves after the bullet is pooled this frame, but it is inactive
 			// and is placed again when reused.

@@ -26,12 +26,12 @@ public class CamEffect : MonoBehaviour {
 
 	void Awake() {
 		ins = this;
+		cam = GetComponentInChildren<Camera>();
 	}
 	public void ToggleOn() {
 		this.enabled = true;
 	}
 	public void SetClipDistMin(float _dist) {
-		// cam is never assigned in this class, so this needs it set before the call.
 		cam.nearClipPlane = _dist;
 	}
 	public void SetFov(float _fov, float _fovDamp) {

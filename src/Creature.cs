@@ -254,8 +254,8 @@ public class Creature : Character
                     var hp = user.stats[Stat.Type.Hp];
 
                     hp.c += regenHp;
-                    // The heal is capped at the attacker's base Hp value i, not at m.
-                    hp.c = Mathf.Min(hp.c, hp.i);
+                    // The heal is capped at the user's Hp stat, the full Hp a stage starts with.
+                    hp.c = Mathf.Min(hp.c, User.ins.stats[Stat.Type.Hp].c);
 
                     GM.ins.OnCharacterUiInfoChanged(user);
 

@@ -308,7 +308,8 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
                 }
             }
 
-            if (isOverUi == false)
+            // A held boomerang is released even when the touch ends over the UI.
+            if (isOverUi == false || (isUp && boomerangRg))
             {
                 if (isDown)
                 {

@@ -28,7 +28,7 @@ public class HitEffect : MonoBehaviour {
 	/// object.
 	/// </summary>
 	public void OnHitEffect() {
-		if(!gameObject.activeSelf){ return; }
+		if(!gameObject.activeInHierarchy){ return; }
 		// Restarting by name cancels a flash that is still running, so a quick second hit gets the
 		// full 0.15 s of "_Add" = 10 again instead of being cut short by the first one's reset.
 		StopCoroutine("IEnum_onHitEffect");

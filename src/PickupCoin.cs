@@ -17,8 +17,9 @@ public class PickupCoin: Pickup {
     }
 
     public override void OnTriggerWithLocalCharacter(Character _charadter) {
+        // Only the first trigger returns it to the pool; a repeat would queue it twice.
+        if (!isOn) return;
         base.OnTriggerWithLocalCharacter(_charadter);
-        // Goes back to the pool on every trigger, including repeats after isOn has been cleared.
         PoolManager.ins.ReturnObjToPool(tr);
     }
 }

@@ -19,6 +19,7 @@ public class PickupSoul : Pickup {
     }
 
     public override void OnTriggerWithLocalCharacter(Character _charadter) {
+        if (!isOn) return;
         base.OnTriggerWithLocalCharacter(_charadter);
         PoolManager.ins.ReturnObjToPool(tr);
     }

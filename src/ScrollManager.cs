@@ -117,7 +117,7 @@ public class ScrollManager : MonoBehaviour {
                     var quat = Quaternion.Euler(0, UnityEngine.Random.Range(-180f, 180f), 0);
                     var pos = new Vector3(dist, 0, 30);
                     var ins = Instantiate(tr, pos, quat);
-                    ins.SetParent(nextBgIns);
+                    ins.SetParent(nextBgIns ? nextBgIns : currBgIns);
                     bgObjInss.Add(ins);
                 }
             }

@@ -28,7 +28,7 @@ public class ShotBoomerang : Shot {
 		// Ten after-image copies are made once, so at most ten can be shown at the same time.
 		for ( int i = 0 ; i < 10 ; i++ ) {
 			Transform afterImg = Instantiate(meshTr);
-			afterImg.gameObject.SetActive(true);
+			afterImg.gameObject.SetActive(false);
 			afterImg.SetParent(this.tr);
 			afterImgs.Enqueue(afterImg);
 		}

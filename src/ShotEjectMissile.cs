@@ -65,7 +65,6 @@ public class ShotEjectMissile : Shot {
 				if (penatrateCnt_ > 0) {
 					b = false;
 					penatrateCnt_ --;
-					d.dmg *= dmgReduceRateOnPenatrate;
 				}
 				if (g.layer == 0) {
 					if (p_hit) {
@@ -87,6 +86,9 @@ public class ShotEjectMissile : Shot {
 					if (b) {
 						PoolManager.ins.ReturnObjToPool(d.p, this);
 					}
+				}
+				if (b == false) {
+					d.dmg *= dmgReduceRateOnPenatrate;
 				}
 			}
 			oldPos = tr.position;

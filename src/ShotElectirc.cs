@@ -17,6 +17,8 @@ public class ShotElectirc : Shot {
 		if(d.to == null){
 			// Target search starts at the bolt's own position.
 			var a = Detector.GetClosestActor(d.from.tag, tr.position,tr, 30, 256);
+			// With nobody in range the bolt goes straight back to the pool.
+			if (a == null) { PoolManager.ins.ReturnObjToPool(d.p, this); return; }
 			targetTr = a.tr;
 		}else{
 			targetTr = d.to.tr;

@@ -29,6 +29,8 @@ public class ShotGuided : Shot {
 		if (d.to) {
 			targetTr = d.to.tr;
 			targetOffset = d.to.centerOffset;
+		} else {
+			targetTr = null;
 		}
 		rotateDamp = 0f;
 	}
@@ -46,7 +48,7 @@ public class ShotGuided : Shot {
 		//life
 		if (t_life < life) {
 			//pass by ?
-			if (isPassBy == false) {
+			if (isPassBy == false && targetTr) {
 				//point of z coord state.
 				var p = tr.InverseTransformPoint (targetTr.position);
 				// Target less than 1.2 units ahead in local space counts as passed; from then on

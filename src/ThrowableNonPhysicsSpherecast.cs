@@ -98,8 +98,8 @@ public class ThrowableNonPhysicsSpherecast : Shot {
 			}
 		} else {
 			if (p_hit) {
-				// Expiry effect uses the last stored hit.
-				var t = PoolManager.ins.GetObjectFromPool (p_hit, hit.point, Quaternion.FromToRotation (p_hit.forward, hit.normal));
+				// Expiry effect spawns where the shot is; a stopped shot sits at its hit point.
+				var t = PoolManager.ins.GetObjectFromPool (p_hit, tr.position, Quaternion.FromToRotation (p_hit.forward, hit.normal));
 				t.SendMessage ("Init", d, SendMessageOptions.DontRequireReceiver);
 			}
 			PoolManager.ins.ReturnObjToPool (d.p, this);

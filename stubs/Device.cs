@@ -16,13 +16,19 @@ public static class Device
 {
     public static float frameTime = 1f / 30f;
     static Queue<Touch[]> touchFrames = new Queue<Touch[]>();
+    static HashSet<Touch[]> overUiFrames = new HashSet<Touch[]>();
 
-    // One frame: the next queued touch state, then the engine's frame.
+    // One frame: the next queued touch state (and whether it is on UI), then the engine's frame.
     public static void Frame(float dt)
     {
         Input.current.Clear();
-        if (touchFrames.Count > 0) Input.current.AddRange(touchFrames.Dequeue());
         EventSystem.pointerOverUi = false;
+        if (touchFrames.Count > 0)
+        {
+            var touches = touchFrames.Dequeue();
+            Input.current.AddRange(touches);
+            EventSystem.pointerOverUi = overUiFrames.Remove(touches);
+        }
         Engine.Step(dt);
     }
 
@@ -89,10 +95,15 @@ public static class Device
         if (a == null || b == null) { Console.WriteLine("drag: nothing at " + (a == null ? from : to)); return; }
         var pa = ScreenPoint(a); var pb = ScreenPoint(b);
         touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Began, position = pa } });
-        touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Moved, position = pb, deltaPosition = pb - pa } });
+        var atB = new List<Touch[]> { new[] { new Touch { phase = TouchPhase.Moved, position = pb, deltaPosition = pb - pa } } };
         for (int i = 0; i < 4; i++)
-            touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Stationary, position = pb } });
-        touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Ended, position = pb } });
+            atB.Add(new[] { new Touch { phase = TouchPhase.Stationary, position = pb } });
+        atB.Add(new[] { new Touch { phase = TouchPhase.Ended, position = pb } });
+        foreach (var touches in atB)
+        {
+            touchFrames.Enqueue(touches);
+            if (b.transform is RectTransform) overUiFrames.Add(touches);   // the touch is on a UI object
+        }
     }
 
     public static void Swipe(Vector2 a, Vector2 b, int frames = 10)

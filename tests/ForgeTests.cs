@@ -114,6 +114,10 @@ public class ForgeTests
         Assert.Equal("1/6", Device.Text("txt_bCnt"));
         Assert.Equal(1f, u.GetRecordV(Record.Type.BMerge));
         Assert.Equal(1f, u.GetRecordV(Record.Type.BIdxMax));
+        // Released over the UI, the held boomerang is let go all the same.
+        Device.Drag("0_base", "btn_craft", N(a));
+        Device.Step(0.5f);
+        Assert.True(!a.rg.isKinematic && a.tr.localScale == Vector3.one && GM.ins.boomerangRg == null);
         Assert.Empty(Engine.errors);
     }
 
@@ -150,6 +154,11 @@ public class ForgeTests
         Drag(bs[2], bs[0]);
         Assert.Equal(3, u.s.bSs.Count);
         Assert.Equal(1f, u.GetRecordV(Record.Type.BMerge));
+        // Two of the last tier have nothing to merge into.
+        bs[2].s.idx = bs[3].s.idx = Boomerang.Info.all.Count - 1;
+        Drag(bs[3], bs[2]);
+        Assert.Equal(3, u.s.bSs.Count);
+        Assert.Equal(Boomerang.Info.all.Count - 1, bs[3].s.idx);
         Device.Tap("BtmBar/tgl_5");
         Device.Step(0.5f);
         // Rows of tiers 0-3 stay open; the other 26 keep their screen.

@@ -116,9 +116,11 @@ public class ShotTests : IDisposable
 
 		var e1 = Enemy(-2f, -50f);
 		var e2 = Enemy(-5f, -50f);
-		s = Fire(Make("pierce", 0, 1), V(2f, 1f, -50f), -Vector3.right, 30f, null, 10f);
-		Device.Step(0.5f);
-		Assert.True(Hp(e1) == h - 2f && Hp(e2) == h - 2f && !On(s));
+		e1.state = e2.state = Character.State.Stun;
+		// Slow enough that the ray reaches e1 on several frames: one pierce each, full damage first.
+		s = Fire(Make("pierce", 0, 2), V(2f, 1f, -50f), -Vector3.right, 5f, null, 10f);
+		Device.Step(2.5f);
+		Assert.True(Hp(e1) == h - 10f && Hp(e2) == h - 2f && !On(s));
 	}
 
 	[Fact]
@@ -128,9 +130,15 @@ public class ShotTests : IDisposable
 		var e = Enemy(0f, -20f);
 		var h = Hp(e);
 		// Straight on it would pass the enemy 5 units wide.
-		var s = Fire(Prefab<ShotGuided>("guided"), V(-5f, 1f, -30f), V(1f, 0f, 1f), 20f, e, 10f);
+		var p = Prefab<ShotGuided>("guided");
+		var s = Fire(p, V(-5f, 1f, -30f), V(1f, 0f, 1f), 20f, e, 10f);
 		Device.Step(1f);
 		Assert.True(Hp(e) == h - 10f && !On(s));
+		// Fired again from the pool without a target, it flies straight.
+		var e2 = Enemy(-5f, -20f);
+		Assert.Same(s, Fire(p, V(-5f, 1f, -30f), Vector3.forward, 20f, null, 10f));
+		Device.Step(1f);
+		Assert.True(Hp(e2) == h - 10f && Hp(e) == h - 10f && !On(s));
 	}
 
 	// An actor the bolts may pick: they search layer 8 (mask 256).
@@ -160,6 +168,10 @@ public class ShotTests : IDisposable
 		Assert.True(bolts.Count == 3 && !bolts.Any(On));
 		var aims = bolts.Where(t => t != s.tr).Select(t => t.position + t.forward * 4f).ToList();
 		Assert.True(aims.Any(v => (v - b1.tr.position).magnitude < 0.5f) && aims.Any(v => (v - b2.tr.position).magnitude < 0.5f));
+		// With nobody in range a bolt goes back to the pool.
+		s = (ShotElectirc)Pool.GetShot(p, V(0f, 1f, 25f), Q);
+		s.Init(new DmgInfo { from = GM.ins.character, p = p });
+		Assert.False(On(s));
 	}
 
 	[Fact]
@@ -170,11 +182,11 @@ public class ShotTests : IDisposable
 		var e = Enemy(4f, -10f);
 		e.gameObject.layer = 8;
 		var h = Hp(e);
-		var s = Fire(p, Vector3.up, -Vector3.forward, 30f);
+		var s = Fire(p, Vector3.up, -Vector3.forward, 30f, null, 10f);
 		Device.Step(0.5f);          // ejected backwards
 		Assert.True(s.tr.position.z < -2f && s.tr.forward.z < -0.99f);
 		Device.Step(2f);
-		Assert.True(Hp(e) == h - 20f && !On(s) && Mathf.Abs(s.tr.position.x - 6.5f) < 1f);   // stays at the wall
+		Assert.True(Hp(e) == h - 10f && !On(s) && Mathf.Abs(s.tr.position.x - 6.5f) < 1f);   // stays at the wall
 	}
 
 	[Fact]
@@ -241,6 +253,14 @@ public class ShotTests : IDisposable
 		Assert.True(On(s));
 		Device.Step(0.2f);
 		Assert.True(!On(s) && s.tr.parent.name == "arrow");
+		if (type != typeof(ThrowableNonPhysicsSpherecast)) return;
+
+		// Out of life in the air, its expiry effect shows where it is.
+		var lob = Make("lob", 0, false);
+		(lob.p_hit, lob.life) = (Prefab<Transform>("expiry"), 0.2f);
+		s = Fire(lob, V(0f, 5f, -45f), Vector3.up, 5f);
+		Device.Step(0.5f);
+		Assert.True(!On(s) && (Pool.transform.Find("expiry").GetChild(0).position - s.tr.position).magnitude < 0.01f);
 	}
 
 	[Fact]
@@ -283,6 +303,8 @@ public class ShotTests : IDisposable
 		Device.Step(0.4f);
 		Assert.Equal(Vector3.zero, shake.localPosition);
 		Assert.Equal(0.01f, (float)typeof(CamEffect).GetField("shakePosFactor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CamEffect.ins));
+		CamEffect.ins.SetClipDistMin(0.5f);
+		Assert.Equal(0.5f, Device.Find("shake/Main Camera").GetComponent<Camera>().nearClipPlane);
 
 		var t = Pool.GetObjectFromPool(Prefab<JAniRotation>("spin", j => Scenes.Set(j, "angSpeed", V(0f, 90f, 0f))).transform, Vector3.zero, Q);
 		Device.Step(1f);
@@ -296,9 +318,10 @@ public class ShotTests : IDisposable
 		Transform Make<T>(string n) where T : Pickup =>
 			Prefab<T>(n, p => { p.rg = p.gameObject.AddComponent<Rigidbody>(); Scenes.Set(p, "minZ", -10f); }).transform;
 		var coinP = Make<PickupCoin>("coin");
+		var soulP = Make<PickupSoul>("soul");
 		var coin = Pool.GetObjectFromPool(coinP, V(0f, 0f, -5f), Q).GetComponent<PickupCoin>();
 		coin.Init(3f);
-		var soul = Pool.GetObjectFromPool(Make<PickupSoul>("soul"), V(1f, 0f, -5f), Q).GetComponent<PickupSoul>();
+		var soul = Pool.GetObjectFromPool(soulP, V(1f, 0f, -5f), Q).GetComponent<PickupSoul>();
 		soul.Init();
 		Assert.InRange(soul.rg.lastForce.z, 100f, 400f);
 		float v = ScrollManager.ins.velZ;
@@ -309,7 +332,9 @@ public class ShotTests : IDisposable
 		Assert.True(!On(coin) && !On(soul));
 		Assert.Same(coin.tr, Pool.GetObjectFromPool(coinP, Vector3.zero, Q));
 		coin.Init(1f);
-		coin.OnTriggerWithLocalCharacter(GM.ins.character);
-		Assert.False(On(coin));
+		Assert.Same(soul.tr, Pool.GetObjectFromPool(soulP, Vector3.zero, Q));
+		foreach (var p in new Pickup[] { coin, coin, soul, soul })
+			p.OnTriggerWithLocalCharacter(GM.ins.character);   // a repeat is not queued again
+		Assert.True(!On(coin) && !On(soul) && Pool.pools["coin"].Count == 1 && Pool.pools["soul"].Count == 1);
 	}
 }

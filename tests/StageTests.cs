@@ -122,7 +122,8 @@ public class StageTests
         es.ins.chance = 1f;
         Stats[Stat.Type.CriChance].c = id == Skill.Craft.Enchant.Id.CriChance50up ? 0.5f : 0f;
         var hp = GM.ins.character.stats[Stat.Type.Hp];
-        hp.c = 50f;
+        Stats[Stat.Type.Hp].c = 200f;   // upgraded above the Hp the character started with
+        hp.c = 150f;
         var c = FirstCreature();
         Assert.True(Until(() => c.stats[Stat.Type.Hp].c < 27f, 5f));
         var left = c.stats[Stat.Type.Hp].c;
@@ -130,7 +131,7 @@ public class StageTests
         {
             case Skill.Craft.Enchant.Id.KnockBack: Assert.Equal(12f, c.rg.lastForce.magnitude, 3); break;
             case Skill.Craft.Enchant.Id.Stun: Assert.Equal(Character.State.Stun, c.state); break;
-            case Skill.Craft.Enchant.Id.RegenHp: Assert.Equal(51f, hp.c, 3); break;
+            case Skill.Craft.Enchant.Id.RegenHp: Assert.Equal(151f, hp.c, 3); break;
             case Skill.Craft.Enchant.Id.Pow30up: Assert.Equal(14f, left, 3); break;
             case Skill.Craft.Enchant.Id.CriChance50up: Assert.Equal(17f - 10f * Stats[Stat.Type.CriRate].c, left, 3); break;
         }

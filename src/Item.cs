@@ -199,7 +199,7 @@ public class Item : ICloneable
             cs.Add(new Costume("7", Type.Pet, Money.Type.Ruby, 100, Stat.Type.Pow, 0.1F, "천재의 퍼즐큐브", "Puzzle cube of genius", "Pet02_03", "PetB_03"));
             cs.Add(new Costume("8", Type.Pet, Money.Type.Ruby, 100, Stat.Type.Pow, 0.1F, "붉은 문어", "Red octopus", "Pet03_00","Pet03_00"));
             cs.Add(new Costume("9", Type.Pet, Money.Type.Ruby, 100, Stat.Type.Pow, 0.1F, "노랑 문어", "Yellow octopus", "Pet03_01","Pet03_01"));
-            cs.Add(new Costume("10", Type.Pet, Money.Type.Ruby, 200, Stat.Type.Pow, 0.2F, "외눈박이 문어", "Cyclopse octopus", "Pet02_00", "Pet03_02"));
+            cs.Add(new Costume("10", Type.Pet, Money.Type.Ruby, 200, Stat.Type.Pow, 0.2F, "외눈박이 문어", "Cyclopse octopus", "Pet03_02", "Pet03_02"));
             cs.Add(new Costume("11", Type.Pet, Money.Type.Ruby, 200, Stat.Type.Pow, 0.2F, "사이버 문어", "Cyber octopus", "Pet03_03", "Pet03_03"));
             cs.Add(new Costume("12", Type.Pet, Money.Type.Ruby, 200, Stat.Type.Pow, 0.2F, "돌연변이 문어", "Mutant octopus", "Pet03_04","Pet03_04"));
             cs.Add(new Costume("13", Type.Pet, Money.Type.Ruby, 200, Stat.Type.Pow, 0.2F, "미사일", "Missile", "Pet04_00", "PetD_00"));

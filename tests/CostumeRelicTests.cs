@@ -60,6 +60,8 @@ public class CostumeRelicTests
         Device.Tap("page_4/list/li(Clone)", 1);
         var pet = GameObject.Find("Pet").transform.Find("anim_Pet01_00/Pet01_00").gameObject;
         Assert.True(pet.activeInHierarchy);
+        Device.Tap("page_4/list/li(Clone)", 11);
+        Assert.Equal("Pet03_02", GameObject.Find("Pet").GetComponentInChildren<SkinnedMeshRenderer>().name);
 
         var before = cam.position;
         Device.Swipe(new Vector2(300, 900), new Vector2(700, 900));

@@ -157,21 +157,21 @@ public class Stat
 		_all.Add(Type.Gold, new Stat("골드 획득량", "Gold"));
 		_all.Add(Type.CriChance, new Stat("크리티컬 확률", "Critical Chance"));
 		_all.Add(Type.CriRate, new Stat("크리티컬 데미지", "Critical Damage"));
-		_all.Add(Type.MaxBCnt, new Stat("부메랑 최대 보유수", "Critical Damage"));
-		_all.Add(Type.MaxCraftBCnt, new Stat("부메랑 최대 제작수", "Critical Damage"));
-		_all.Add(Type.BCraftInterval, new Stat("부메랄 제작시간", "Critical Damage"));
-		_all.Add(Type.BUpChance, new Stat("부메랑 레벨업 생성 확률", "Critical Damage"));
-		_all.Add(Type.GenBX2, new Stat("부메랑 2개 제작", "Critical Damage"));
-		_all.Add(Type.MergeBX2, new Stat("부메랑 2개 합성", "Critical Damage"));
-		_all.Add(Type.DigRubyX2, new Stat("루비 2개 생성", "Critical Damage"));
-		_all.Add(Type.DigEmeraldX2, new Stat("에메랄드 2개 생성", "Critical Damage"));
-		_all.Add(Type.HeadPow, new Stat("머리파츠 보유 갯수당 공격력", "Critical Damage"));
-		_all.Add(Type.UBodyPow, new Stat("상반신파츠 보유 갯수당 공격력", "Critical Damage"));
-		_all.Add(Type.LBodyPow, new Stat("하반신파츠 보유 갯수당 공격력", "Critical Damage"));
-		_all.Add(Type.BagPow, new Stat("가방 보유 갯수당 공격력", "Critical Damage"));
-		_all.Add(Type.PetPow, new Stat("펫 보유 갯수당 공격력", "Critical Damage"));
-		_all.Add(Type.Skill0Cool, new Stat("스킬 1 쿨타임", "Critical Damage"));
-		_all.Add(Type.Skill1Cool, new Stat("스킬 2 쿨타임", "Critical Damage"));
+		_all.Add(Type.MaxBCnt, new Stat("부메랑 최대 보유수", "Max boomerang"));
+		_all.Add(Type.MaxCraftBCnt, new Stat("부메랑 최대 제작수", "Max crafting"));
+		_all.Add(Type.BCraftInterval, new Stat("부메랄 제작시간", "Crafting duration"));
+		_all.Add(Type.BUpChance, new Stat("부메랑 레벨업 생성 확률", "Boomerang level up chance"));
+		_all.Add(Type.GenBX2, new Stat("부메랑 2개 제작", "Craft 2 boomerangs"));
+		_all.Add(Type.MergeBX2, new Stat("부메랑 2개 합성", "Merge 2 boomerangs"));
+		_all.Add(Type.DigRubyX2, new Stat("루비 2개 생성", "Make 2 rubies"));
+		_all.Add(Type.DigEmeraldX2, new Stat("에메랄드 2개 생성", "Make 2 emeralds"));
+		_all.Add(Type.HeadPow, new Stat("머리파츠 보유 갯수당 공격력", "Power per head part"));
+		_all.Add(Type.UBodyPow, new Stat("상반신파츠 보유 갯수당 공격력", "Power per upper body part"));
+		_all.Add(Type.LBodyPow, new Stat("하반신파츠 보유 갯수당 공격력", "Power per lower body part"));
+		_all.Add(Type.BagPow, new Stat("가방 보유 갯수당 공격력", "Power per bag"));
+		_all.Add(Type.PetPow, new Stat("펫 보유 갯수당 공격력", "Power per pet"));
+		_all.Add(Type.Skill0Cool, new Stat("스킬 1 쿨타임", "Skill 1 cooldown"));
+		_all.Add(Type.Skill1Cool, new Stat("스킬 2 쿨타임", "Skill 2 cooldown"));
 		all = _all;
 	}
 }

@@ -120,6 +120,7 @@ public class CostumeRelicTests
         Device.Tap("tgl_3");
         Device.Step(0.2f);
         Assert.Equal(Item.Relic.all.Count, Rows("page_0"));
+        Assert.Equal("Craft 2 boomerangs:10%\nPower:10%", Device.Text("page_0/list/li(Clone)/txt_desc", 6));
         var multi = User.ins.s.statSs.ToDictionary(x => x.t, x => x.multi);
         float ruby = Ruby;
         Device.Tap("pn_relic/root/btn_relicGamble");

@@ -419,7 +419,7 @@ public class Item : ICloneable
             // The text is always rebuilt from the untouched template desc1I. If it were built from
             // desc1, the placeholders would already be gone after the first call and later levels
             // would not update.
-            desc1 = desc1I.Replace("[c0]",chance.ToString()).Replace("[c1]",chance.ToString()).Replace("[vp0]",val.ToString()).Replace("[vp1]", num2.ToString());
+            desc1 = desc1I.Replace("[c0]",val.ToString()).Replace("[c1]",num2.ToString()).Replace("[vp0]",val.ToString()).Replace("[vp1]", num2.ToString());
             money = 10 * (s.l + 1);
         }
         public void OnBuy()

@@ -168,6 +168,7 @@ public class CostumeRelicTests
         Assert.Equal(0f, Multi(Stat.Type.AttackSpeed));
         Assert.Equal("10", Device.Text("page_1/list/li(Clone)/btn_buy/txt_money", 2));
         var desc = Device.Text("page_1/list/li(Clone)/txt_desc1", 2);
+        Assert.Equal("Chance 0% -> 0.1%", Device.Text("page_1/list/li(Clone)/txt_desc1", 1));
 
         Device.Tap("page_1/list/li(Clone)/btn_buy", 2);
         Device.Tap("Canvas/Jui/popupYesNo/btn_yes");

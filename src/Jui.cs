@@ -75,6 +75,7 @@ public class Jui: MonoBehaviour {
     private Coroutine cor_dialog;
     private System.Action actOnCancle;
     private bool isShowingPickupPopup;
+    private Vector3? mainMsgPos0;
 
     void Awake() {
         aSource = GetComponent<AudioSource>();
@@ -90,10 +91,13 @@ public class Jui: MonoBehaviour {
         var img = ui.root_mainMsg.GetComponent<Image>();
         var c= img.color;
 
-        var pos0 = ui.root_mainMsg.position;
+        // A new message stops the previous slide; the spot taken before the first slide stays home.
+        LeanTween.cancel(gameObject);
+        if (mainMsgPos0 == null) mainMsgPos0 = ui.root_mainMsg.position;
+        var pos0 = mainMsgPos0.Value;
         // Subtracting -300 on x moves the panel 300 units right, and the tween slides it back to
         // its original spot.
-        ui.root_mainMsg.position -= new Vector3(-300f, 0f, 0f);
+        ui.root_mainMsg.position = pos0 - new Vector3(-300f, 0f, 0f);
         var pos1 = ui.root_mainMsg.position;
 
         LeanTween.value(gameObject, (float t) => {

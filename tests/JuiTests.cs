@@ -92,12 +92,16 @@ public class JuiTests
     public void MainAndSubMessagesShowUpdateAndHide()
     {
         World.StartGame();
+        var home = J.ui.root_mainMsg.position;
+        J.ShowMainMsg("Boss");
+        Device.Step(0.2f);
         J.ShowMainMsg("Boss");
         J.ShowSubMsg("3 left");
         Assert.True(J.isShownMainMsg);
         Device.Step(1f);
         Assert.Equal("Boss", Device.Text("mainMsg/txt_mainMsg"));
         Assert.Equal("3 left", Device.Text("txt_subMsg"));
+        Assert.Equal(home, J.ui.root_mainMsg.position);  // the second message restarts the slide from the same home
         J.UpdateMainMsg("Boss!");
         J.UpdateSubMsg("2 left");
         Assert.Equal("Boss!", Device.Text("mainMsg/txt_mainMsg"));

@@ -241,11 +241,11 @@ public class Jui: MonoBehaviour {
         });
     }
     /// <summary>
-    /// Leaves isShownToast untouched, so a later non-overriding toast can still be refused after
-    /// this hide.
+    /// Clears isShownToast as the cancelled timer would have, so a later non-overriding toast shows.
     /// </summary>
     public void HideToast() {
         LeanTween.cancel(ui.cg_toast.gameObject);
+        isShownToast = false;
         ui.img_screen.gameObject.SetActive(false);
         ui.cg_toast.gameObject.SetActive(false);
     }

@@ -25,9 +25,9 @@ public class UiFramePerSecond: MonoBehaviour {
     }
 
     void Update() {
-        timeleft -= Time.deltaTime;
+        timeleft -= Time.unscaledDeltaTime;
         // e.g. at 60 fps and timeScale 1 each frame adds 60, so the average stays 60.
-        accum += Time.timeScale / Time.deltaTime;
+        accum += Time.timeScale / Time.unscaledDeltaTime;
         ++frames;
 
         // Interval ended - update GUI text and start new interval

@@ -74,7 +74,7 @@ public class UiAttenadace : UiPopup {
             var btn = li.GetComponent<Button>();
             li.Find("img_icon").GetComponent<Image>().sprite = iter.icon;
             li.Find("txt_day").GetComponent<Text>().text = JLang.Get((i+1) + "일차", "Day " + (i+1));
-            li.Find("txt_reward").GetComponent<Text>().text = "X" + iter.ruby;
+            li.Find("txt_reward").GetComponent<Text>().text = "X" + (iter.ruby > 0 ? iter.ruby : iter.emerald > 0 ? iter.emerald : iter.dia);
             li.Find("img_complete").gameObject.SetActive(i <= getedIdx);
             btns.Add(li);
         }

@@ -696,8 +696,8 @@ public class Skill : ICloneable
                                 Money.Type.Ruby, 15, 0.1f,
                                 ValType.Percent, 0, 0.0005f, 0.9f,
                                 Stat.Type.BUpChance, 2,
-                                "부메랑 제작술 2단계", "Crafitng lv1",
-                                "부메랑 제작시 2단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
+                                "부메랑 제작술 2단계", "Crafitng lv2",
+                                "부메랑 제작시 3단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
                                 "Add Lv3 boomerang\nChance:[v0]% -> [v1]%"));
 
                 list.Add(
@@ -705,8 +705,8 @@ public class Skill : ICloneable
                                 Money.Type.Ruby, 20, 0.1f,
                                 ValType.Percent, 0, 0.0005f, 0.9f,
                                 Stat.Type.BUpChance, 3,
-                                "부메랑 제작술 3단계", "Crafitng lv1",
-                                "부메랑 제작시 3단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
+                                "부메랑 제작술 3단계", "Crafitng lv3",
+                                "부메랑 제작시 4단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
                                 "Add Lv4 boomerang\nChance:[v0]% -> [v1]%"));
 
                 list.Add(
@@ -714,8 +714,8 @@ public class Skill : ICloneable
                                 Money.Type.Ruby, 25, 0.1f,
                                 ValType.Percent, 0, 0.0005f, 0.9f,
                                 Stat.Type.BUpChance, 4,
-                                "부메랑 제작술 4단계", "Crafitng lv1",
-                                "부메랑 제작시 4단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
+                                "부메랑 제작술 4단계", "Crafitng lv4",
+                                "부메랑 제작시 5단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
                                 "Add Lv5 boomerang\nChance:[v0]% -> [v1]%"));
 
                 list.Add(
@@ -723,8 +723,8 @@ public class Skill : ICloneable
                                 Money.Type.Ruby, 30, 0.1f,
                                 ValType.Percent, 0, 0.0005f, 0.9f,
                                 Stat.Type.BUpChance, 5,
-                                "부메랑 제작술 5단계", "Crafitng lv1",
-                                "부메랑 제작시 5단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
+                                "부메랑 제작술 5단계", "Crafitng lv5",
+                                "부메랑 제작시 6단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
                                 "Add Lv6 boomerang\nChance:[v0]% -> [v1]%"));
 
                 list.Add(
@@ -732,8 +732,8 @@ public class Skill : ICloneable
                                 Money.Type.Ruby, 35, 0.1f,
                                 ValType.Percent, 0, 0.0005f, 0.9f,
                                 Stat.Type.BUpChance, 6,
-                                "부메랑 제작술 6단계", "Crafitng lv1",
-                                "부메랑 제작시 6단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
+                                "부메랑 제작술 6단계", "Crafitng lv6",
+                                "부메랑 제작시 7단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
                                 "Add Lv7 boomerang\nChance:[v0]% -> [v1]%"));
 
                 list.Add(
@@ -741,8 +741,8 @@ public class Skill : ICloneable
                                 Money.Type.Ruby, 40, 0.1f,
                                 ValType.Percent, 0, 0.0005f, 0.9f,
                                 Stat.Type.BUpChance, 7,
-                                "부메랑 제작술 7단계", "Crafitng lv1",
-                                "부메랑 제작시 7단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
+                                "부메랑 제작술 7단계", "Crafitng lv7",
+                                "부메랑 제작시 8단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
                                 "Add Lv8 boomerang\nChance:[v0]% -> [v1]%"));
 
                 list.Add(
@@ -750,8 +750,8 @@ public class Skill : ICloneable
                                 Money.Type.Ruby, 45, 0.1f,
                                 ValType.Percent, 0, 0.0005f, 0.9f,
                                 Stat.Type.BUpChance, 8,
-                                "부메랑 제작술 8단계", "Crafitng lv1",
-                                "부메랑 제작시 8단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
+                                "부메랑 제작술 8단계", "Crafitng lv8",
+                                "부메랑 제작시 9단계 부메랑을 제작합니다.\n확률:[v0]% -> [v1]%",
                                 "Add Lv9 boomerang\nChance:[v0]% -> [v1]%"));
 
 

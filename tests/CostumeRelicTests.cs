@@ -60,6 +60,8 @@ public class CostumeRelicTests
         Device.Tap("page_4/list/li(Clone)", 1);
         var pet = GameObject.Find("Pet").transform.Find("anim_Pet01_00/Pet01_00").gameObject;
         Assert.True(pet.activeInHierarchy);
+        Device.Tap("page_4/list/li(Clone)", 11);
+        Assert.Equal("Pet03_02", GameObject.Find("Pet").GetComponentInChildren<SkinnedMeshRenderer>().name);
 
         var before = cam.position;
         Device.Swipe(new Vector2(300, 900), new Vector2(700, 900));
@@ -118,6 +120,7 @@ public class CostumeRelicTests
         Device.Tap("tgl_3");
         Device.Step(0.2f);
         Assert.Equal(Item.Relic.all.Count, Rows("page_0"));
+        Assert.Equal("Craft 2 boomerangs:10%\nPower:10%", Device.Text("page_0/list/li(Clone)/txt_desc", 6));
         var multi = User.ins.s.statSs.ToDictionary(x => x.t, x => x.multi);
         float ruby = Ruby;
         Device.Tap("pn_relic/root/btn_relicGamble");
@@ -165,6 +168,7 @@ public class CostumeRelicTests
         Assert.Equal(0f, Multi(Stat.Type.AttackSpeed));
         Assert.Equal("10", Device.Text("page_1/list/li(Clone)/btn_buy/txt_money", 2));
         var desc = Device.Text("page_1/list/li(Clone)/txt_desc1", 2);
+        Assert.Equal("Chance 0% -> 0.1%", Device.Text("page_1/list/li(Clone)/txt_desc1", 1));
 
         Device.Tap("page_1/list/li(Clone)/btn_buy", 2);
         Device.Tap("Canvas/Jui/popupYesNo/btn_yes");

@@ -128,6 +128,7 @@ public class UiCraftSkill : UiBottomPanel
             // Rows are looked up by index and have to exist already; they are created in Start.
             var ins = eUiLis[i];
             bool isUnlocked = i <= User.ins.GetRecordV(Record.Type.BIdxMax);
+            eUiLis.Add(ins);
             ins.Init(s.ins.isMaxValReached, isUnlocked, string.Empty, 0, -1, s.ins.title, s.ins.desc, s.ins.cost, s.ins.Icon(), s.ins.priceType, () =>
             {
                 var all = Skill.Craft.Enchant.all.FindAll(x => x.s.id != Skill.Craft.Enchant.Id.None);

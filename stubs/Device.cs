@@ -15,8 +15,7 @@ using UnityEngine.UI;
 public static class Device
 {
     public static float frameTime = 1f / 30f;
-    static Queue<Touch[]> touchFrames = new Queue<Touch[]>();
-    static HashSet<Touch[]> overUiFrames = new HashSet<Touch[]>();
+    static Queue<(Touch[] touches, bool overUi)> touchFrames = new Queue<(Touch[], bool)>();
 
     // One frame: the next queued touch state (and whether it is on UI), then the engine's frame.
     public static void Frame(float dt)
@@ -25,9 +24,9 @@ public static class Device
         EventSystem.pointerOverUi = false;
         if (touchFrames.Count > 0)
         {
-            var touches = touchFrames.Dequeue();
+            var (touches, overUi) = touchFrames.Dequeue();
             Input.current.AddRange(touches);
-            EventSystem.pointerOverUi = overUiFrames.Remove(touches);
+            EventSystem.pointerOverUi = overUi;
         }
         Engine.Step(dt);
     }
@@ -76,8 +75,8 @@ public static class Device
             return true;
         }
         var p = ScreenPoint(g);
-        touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Began, position = p } });
-        touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Ended, position = p } });
+        touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Began, position = p } }, false));
+        touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Ended, position = p } }, false));
         return true;
     }
 
@@ -94,29 +93,25 @@ public static class Device
         var a = Find(from, nFrom); var b = Find(to, nTo);
         if (a == null || b == null) { Console.WriteLine("drag: nothing at " + (a == null ? from : to)); return; }
         var pa = ScreenPoint(a); var pb = ScreenPoint(b);
-        touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Began, position = pa } });
-        var atB = new List<Touch[]> { new[] { new Touch { phase = TouchPhase.Moved, position = pb, deltaPosition = pb - pa } } };
+        bool onUi = b.transform is RectTransform;   // the touch ends on a UI object
+        touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Began, position = pa } }, false));
+        touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Moved, position = pb, deltaPosition = pb - pa } }, onUi));
         for (int i = 0; i < 4; i++)
-            atB.Add(new[] { new Touch { phase = TouchPhase.Stationary, position = pb } });
-        atB.Add(new[] { new Touch { phase = TouchPhase.Ended, position = pb } });
-        foreach (var touches in atB)
-        {
-            touchFrames.Enqueue(touches);
-            if (b.transform is RectTransform) overUiFrames.Add(touches);   // the touch is on a UI object
-        }
+            touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Stationary, position = pb } }, onUi));
+        touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Ended, position = pb } }, onUi));
     }
 
     public static void Swipe(Vector2 a, Vector2 b, int frames = 10)
     {
-        touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Began, position = a } });
+        touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Began, position = a } }, false));
         var last = a;
         for (int i = 1; i <= frames; i++)
         {
             var p = a + (b - a) * (i / (float)frames);
-            touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Moved, position = p, deltaPosition = p - last } });
+            touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Moved, position = p, deltaPosition = p - last } }, false));
             last = p;
         }
-        touchFrames.Enqueue(new[] { new Touch { phase = TouchPhase.Ended, position = b } });
+        touchFrames.Enqueue((new[] { new Touch { phase = TouchPhase.Ended, position = b } }, false));
     }
 
     // The display: each active Text's path and text, each active Button's path and whether it can be pressed.

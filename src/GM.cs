@@ -489,7 +489,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
         // The auto-craft skill is armed when the boomerang count is exactly one below the maximum.
         if (User.ins.s.bSs.Count == User.ins.stats[Stat.Type.MaxBCnt].c - 1)
         {
-            Skill.Craft.Active.S skillS = User.ins.s.skillCraftASs.Find(x => x.id == "자동제작");
+            Skill.Craft.Active.S skillS = User.ins.s.skillCraftASs.Find(x => x.id == Skill.Craft.Active.Id.AutoMakeB);
             skillS.ins.SetNextTime();
             skillS.ins.isEnabled = true;
         }
@@ -847,7 +847,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
 
         switch (id)
         {
-            case "공격력 2배":
+            case Skill.Battle.Active.Id.PowX2:
                 curBattleSkillAs.Add(skill);
                 User.ins.stats[Stat.Type.Pow].c *= 2f;
                 character.UseActiveBattleSkill(skill.s, true);
@@ -859,7 +859,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
                     character.UseActiveBattleSkill(skill.s, false);
                 });
                 break;
-            case "무조건 크리티컬":
+            case Skill.Battle.Active.Id.ForceCri:
                 curBattleSkillAs.Add(skill);
                 // The crit chance is captured here so it can be put back when the skill ends.
                 float initCriChance = User.ins.stats[Stat.Type.CriChance].c;
@@ -872,7 +872,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
                     character.UseActiveBattleSkill(skill.s, false);
                 });
                 break;
-            case "공속 3배":
+            case Skill.Battle.Active.Id.AttackSpdX3:
                 User.ins.stats[Stat.Type.AttackSpeed].c = 3f;
                 character.UseActiveBattleSkill(skill.s, true);
                 LeanTween.delayedCall(skill.duration, () =>
@@ -881,7 +881,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
                     character.UseActiveBattleSkill(skill.s, false);
                 });
                 break;
-            case "거대 부메랑":
+            case Skill.Battle.Active.Id.BigB:
                 User.ins.stats[Stat.Type.AdditionalB].c = 2f;
                 character.UseActiveBattleSkill(skill.s, true);
                 LeanTween.delayedCall(skill.duration, () =>
@@ -897,7 +897,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
     {
         switch (skill.s.id)
         {
-            case "자석":
+            case Skill.Craft.Active.Id.Magnet:
                 List<Boomerang.S> mergedBs = new List<Boomerang.S>();
 
                 for (int i = 0; i < User.ins.s.bSs.Count; i++)
@@ -917,7 +917,7 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
                 }
 
                 return true;
-            case "자동제작":
+            case Skill.Craft.Active.Id.AutoMakeB:
                 if (User.ins.s.bSs.Count < User.ins.stats[Stat.Type.MaxBCnt].c)
                 {
                     if (User.ins.s.curCraftBCnt > 0)
@@ -938,12 +938,12 @@ public class GM : SerializedMonoBehaviour, IUiToggleGroup
                 }
 
                 return false;
-            case "루비채굴":
+            case Skill.Craft.Active.Id.Ruby:
                 uiGoldBurst.Burst(Money.Type.Ruby, 1, craftSkillBtns[2].transform);
                 User.ins.AddMoney(Money.Type.Ruby, 1);
 
                 return true;
-            case "에메랄드체굴":
+            case Skill.Craft.Active.Id.Emerald:
                 uiGoldBurst.Burst(Money.Type.Emerald, 1, craftSkillBtns[3].transform);
                 User.ins.AddMoney(Money.Type.Emerald, 1);
 

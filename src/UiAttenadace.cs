@@ -43,8 +43,8 @@ public class UiAttenadace : UiPopup {
     }
 
     void Start() {
-        if(PlayerPrefs.HasKey("nextPlayT")) {
-            nextRewardT = DateTime.Parse(PlayerPrefs.GetString("nextPlayT"));
+        if(PlayerPrefs.HasKey(PrefsKey.nextPlayT)) {
+            nextRewardT = DateTime.Parse(PlayerPrefs.GetString(PrefsKey.nextPlayT));
             isRewardedToday = PlayerPrefs.GetInt("isRewardedToday") == 0 ? false : true;
         }
         else {
@@ -104,7 +104,7 @@ public class UiAttenadace : UiPopup {
 
                 User.ins.SetRecord(Record.Type.TotalAttendance,totalAttendance);
                 User.ins.SetRecord(Record.Type.AttendaceIdx, currIdx);
-                PlayerPrefs.SetString("nextPlayT", nextRewardT.ToString());
+                PlayerPrefs.SetString(PrefsKey.nextPlayT, nextRewardT.ToString());
                 PlayerPrefs.SetInt("isRewardedToday", 1);
                 Jui.ins.ShowToast(Jui.Type.Notice,currIdx+1 + "일차 선물수령", 3, false, true);
                 Show();

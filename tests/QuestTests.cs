@@ -117,7 +117,7 @@ public class QuestTests
         Assert.Equal(1f, User.ins.GetRecordV(Record.Type.TotalAttendance));
         Assert.Equal(10f, Ruby());
 
-        PlayerPrefs.SetString("nextPlayT", DateTime.Now.AddSeconds(-1).ToString());
+        PlayerPrefs.SetString(UiAttenadace.PrefsKey.nextPlayT, DateTime.Now.AddSeconds(-1).ToString());
         World.StartGame(true);
         Assert.Equal(2f, User.ins.GetRecordV(Record.Type.TotalAttendance));
         Assert.Equal("2일차 선물수령", Device.Text("toast/txt_toast"));

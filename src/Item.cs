@@ -415,11 +415,11 @@ public class Item : ICloneable
         public void ApplyLv()
         {            
             val = statMulti * s.l;
-            float num2 = statMulti * ( s.l+1);
+            nextVal = statMulti * ( s.l+1);
             // The text is always rebuilt from the untouched template desc1I. If it were built from
             // desc1, the placeholders would already be gone after the first call and later levels
             // would not update.
-            desc1 = desc1I.Replace("[c0]",val.ToString()).Replace("[c1]",num2.ToString()).Replace("[vp0]",val.ToString()).Replace("[vp1]", num2.ToString());
+            desc1 = desc1I.Replace("[c0]",val.ToString()).Replace("[c1]",nextVal.ToString()).Replace("[vp0]",val.ToString()).Replace("[vp1]", nextVal.ToString());
             money = 10 * (s.l + 1);
         }
         public void OnBuy()

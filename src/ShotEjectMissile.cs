@@ -59,18 +59,18 @@ public class ShotEjectMissile : Shot {
 			// skip thin colliders.
 			if (Physics.Raycast (oldPos, tr.forward, out hit, speedD, lmask_attackable)) {
 				GameObject g = hit.transform.gameObject;
-				bool b = true;
+				bool shouldReturnToPool = true;
 				// Each penetration spends one count and scales damage down for later hits; the
 				// missile is pooled only once the count is used up.
 				if (penatrateCnt_ > 0) {
-					b = false;
+					shouldReturnToPool = false;
 					penatrateCnt_ --;
 				}
 				if (g.layer == 0) {
 					if (p_hit) {
 						PoolManager.ins.GetObjectFromPool (p_hit, hit.point, Quaternion.FromToRotation (p_hit.forward, hit.normal));
 					}
-					if (b) {
+					if (shouldReturnToPool) {
 						PoolManager.ins.ReturnObjToPool(d.p, this);
 					}
 				} else if (g.CompareTag (d.from.tag) == false) {
@@ -83,11 +83,11 @@ public class ShotEjectMissile : Shot {
 						d.buff = Buff.MakeBuff (buffS);
 						d.buff.ApplyTo(g.GetComponent<Actor> ());
 					}
-					if (b) {
+					if (shouldReturnToPool) {
 						PoolManager.ins.ReturnObjToPool(d.p, this);
 					}
 				}
-				if (b == false) {
+				if (shouldReturnToPool == false) {
 					d.dmg *= dmgReduceRateOnPenatrate;
 				}
 			}

@@ -27,7 +27,7 @@ public class UiRaidLi : MonoBehaviour {
     public void Init(Raid.Mode _mode, int _idx) {
         // Stops any countdown left from an earlier Init so that only one coroutine writes the
         // button text. The string form of StopCoroutine only stops coroutines started by name, as
-        // on line 66.
+        // the countdown is further down.
         StopCoroutine("IEnum_updateLeftTime");
 
         mode = _mode;

@@ -61,7 +61,7 @@ public class Bullet : Shot {
 						PoolManager.ins.ReturnObjToPool(d.p, this);
 					}
 					hitGo.SendMessage("OnHit", d, SendMessageOptions.DontRequireReceiver);
-				} else if(!hitGo.CompareTag(d.from.tag) && lastHitEnemyGo != hitGo) { // 마지막으로 맞춘 타겟이 아닌 남 인가
+				} else if(!hitGo.CompareTag(d.from.tag)) { // 마지막으로 맞춘 타겟이 아닌 남 인가
 					DoHitEffect(hit);
 					// A fresh buff is made for every enemy hit, so hits do not share one buff.
 					if(buffS.id != Buff.ID.None) {
